@@ -239,6 +239,7 @@ public class addon_sendbird : MonoBehaviour
 			yield return new WaitForSeconds (10);
 			if (networkState_passCheck) {
 				networkState = Application.internetReachability;
+				networkState_passCheck = false;
 			} else {
 				NetworkReachability next = Application.internetReachability;
 				if (networkState != next) {
