@@ -1,0 +1,27 @@
+// Stand-in for UnityEngine.Events and the UI Text component.
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public class UnityEvent
+    {
+        List<UnityAction> calls = new List<UnityAction>();
+        public void AddListener(UnityAction call) => calls.Add(call);
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in calls.ToArray())
+                if (!(call.Target is Object o) || o != null) call();
+        }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Text : Component
+    {
+        public string text = "";
+    }
+}
