@@ -96,7 +96,6 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Class)]
     public class RequireComponent : Attribute
     {
         internal Type type;
