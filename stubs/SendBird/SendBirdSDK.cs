@@ -36,7 +36,7 @@ namespace SendBird
 {
     public class OnConnectEventArgs : EventArgs { public Channel Channel; }
     public class OnErrorEventArgs : EventArgs { public Exception Exception; }
-    public class ChannelEventArgs : EventArgs { public Channel Channel; }
+    public class ChannelEventArgs : EventArgs { }
     public class MessageModelEventArgs : EventArgs { public MessageModel Message; }
     public class AllDataReceivedEventArgs : EventArgs { }
     public class MessageDeliveryEventArgs : EventArgs { }
