@@ -31,6 +31,10 @@ public class Ambient_Controller : MonoBehaviour {
 		Refresher.UI.AddListener(Update_Ambient);
 	}
 
+	private void OnDestroy() {
+		Refresher.UI.RemoveListener(Update_Ambient);
+	}
+
 	private void Update() {
 		Update_Ambient();
 	}

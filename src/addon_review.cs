@@ -38,6 +38,11 @@ public class addon_review : MonoBehaviour
 		Refresher.Initiate.AddListener (Refresh_init);
 	}
 
+	private void OnDestroy ()
+	{
+		Refresher.Initiate.RemoveListener (Refresh_init);
+	}
+
 	private void Refresh_init ()
 	{
 		if (player.ins.setting.reviewed == true) {

@@ -72,6 +72,7 @@ public class addon_sendbird : MonoBehaviour
 			node [-1] = list_ban [i].toJson;
 		}
 		PlayerPrefs.SetString ("sendbird_ban", node.ToString ());
+		PlayerPrefs.Save ();
 	}
 
 	public bool isConnecting { get; private set; }
@@ -181,7 +182,7 @@ public class addon_sendbird : MonoBehaviour
 		if (!Has_Ban (_id)) {
 			if (channel.url == KOREAN) {
 				string[] parts = _message.message.Split (new char[]{ '<' });
-				if (parts.Length <= 1) {
+				if (parts.Length <= 2) {
 					if (_message.sender.name == GMONLY) {
 						Add_Text (string.Format ("<green>{0}</green>", _message.message), string.Empty, string.Empty);
 					}
@@ -200,7 +201,9 @@ public class addon_sendbird : MonoBehaviour
 					Add_Text (string.Format ("<green>{0}</green>", _message.message), string.Empty, string.Empty);
 				} else {
 					string[] parts = _message.message.Split (new char[]{ '<' });
-					Add_Text (string.Format ("<blue>{0}:</blue> {1}", parts [0], parts [1]), _id, parts [0]);
+					if (parts.Length > 1) {
+						Add_Text (string.Format ("<blue>{0}:</blue> {1}", parts [0], parts [1]), _id, parts [0]);
+					}
 				}
 			}
 		}
@@ -258,7 +261,7 @@ public class addon_sendbird : MonoBehaviour
 		if (Has_Ban (id)) {
 			return;
 		}
-		if (list_ban.Count > list_ban_max) {
+		if (list_ban.Count >= list_ban_max) {
 			ui.ins.alert.alert ("alert_addon_sendbird_ban_max", true);
 			return;
 		}

@@ -46,11 +46,18 @@ public class sound : MonoBehaviour {
 
     private void Awake() {
         Awake_ins();
+        if (ins != this) {
+            return;
+        }
         Awake_dic();
         Awake_Group();
 
         // The ambient fade and channel reset run on each Refresher.Initiate event, not at Awake.
         Refresher.Initiate.AddListener(Refresh_Init);
+    }
+
+    private void OnDestroy() {
+        Refresher.Initiate.RemoveListener(Refresh_Init);
     }
 
     private void Update() {

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.Audio;
 using Xunit;
@@ -26,7 +27,7 @@ public class SceneTests
     }
 
     [Fact]
-    public void Alpha_only_changes_apply_without_baking_and_Refresher_UI_runs_the_update()
+    public void Alpha_only_changes_apply_without_baking_and_Refresher_UI_runs_the_update_until_the_scene_goes()
     {
         Play.Load();
         Ambient_Controller ac = Ambient_Controller.ins;
@@ -35,7 +36,15 @@ public class SceneTests
         Assert.Equal(ac.color_sky, ac.MainCam.backgroundColor);
         Play.Frames(2);
         Assert.NotEqual(ac.color_sky, ac.cubemapMng.cubemap.GetPixel(CubemapFace.PositiveX, 0, 0));
+        Play.Load();
+        System.WeakReference last = Controller();
+        Play.Load();
+        System.GC.Collect();
+        Assert.False(last.IsAlive);
     }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    static System.WeakReference Controller() => new System.WeakReference(Ambient_Controller.ins);
 
     [Fact]
     public void Material_colour_lands_on_the_shared_material_every_frame()

@@ -19,9 +19,13 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 Engine.objects.Remove(go);
-                foreach (Component c in go.comps) c.destroyed = true;
+                foreach (Component c in go.comps.ToArray()) Destroy(c);
             }
-            if (obj is Component comp) comp.gameObject.comps.Remove(comp);
+            if (obj is Component comp)
+            {
+                comp.gameObject.comps.Remove(comp);
+                if (comp is MonoBehaviour b && b.awoken) Engine.Send(b, "OnDestroy");
+            }
             Engine.coroutines.RemoveAll(r => r.owner == null);
         }
 
