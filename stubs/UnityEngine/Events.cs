@@ -13,8 +13,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
-            foreach (UnityAction call in calls.ToArray())
-                if (!(call.Target is Object o) || o != null) call();
+            foreach (UnityAction call in calls.ToArray()) call();
         }
     }
 }
