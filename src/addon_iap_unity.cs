@@ -27,7 +27,7 @@ public class addon_iap_unity : MonoBehaviour, IStoreListener, IGarlicIapInterfac
 	private IEnumerator IE_Update ()
 	{
 		while (true) {
-			while (!(bool)addon.ins.www.isConnected) {
+			while (!addon.ins.www.isConnected) {
 				yield return null;
 			}
 
