@@ -89,15 +89,13 @@ public class addon_iap_unity : MonoBehaviour, IStoreListener, IGarlicIapInterfac
 		string productId = e.purchasedProduct.definition.id;
 		data_iap_element product = data.ins.iap.Get_element (productId);
 
-		string payload = string.Empty;
+		string receipt = e.purchasedProduct.receipt;
+		receipt = receipt.Replace ("\\", string.Empty);
+		receipt = receipt.Replace ("\"{", "{");
+		receipt = receipt.Replace ("}\"", "}");
 
-		string __payload = e.purchasedProduct.receipt;
-		__payload = __payload.Replace ("\\", string.Empty);
-		__payload = __payload.Replace ("\"{", "{");
-		__payload = __payload.Replace ("}\"", "}");
-
-		JSONNode jsonNode = JSONNode.Parse (__payload);
-		payload = jsonNode ["Payload"] ["json"].ToString ();
+		JSONNode jsonNode = JSONNode.Parse (receipt);
+		string payload = jsonNode ["Payload"] ["json"].ToString ();
 
 		JSONNode JSON = new JSONClass ();
 		JSONNode purchaseData = JSONNode.Parse (payload);
@@ -152,14 +150,12 @@ public class addon_iap_unity : MonoBehaviour, IStoreListener, IGarlicIapInterfac
 
 	public string localizedPriceString (string iap_item_name_withoutPrefix)
 	{
-		string price = controller.products.WithID (iap_item_name_withoutPrefix).metadata.localizedPriceString;
-		return price;
+		return controller.products.WithID (iap_item_name_withoutPrefix).metadata.localizedPriceString;
 	}
 
 	public decimal localizedPrice (string iap_item_name_withoutPrefix)
 	{
-		decimal price = controller.products.WithID (iap_item_name_withoutPrefix).metadata.localizedPrice;
-		return price;
+		return controller.products.WithID (iap_item_name_withoutPrefix).metadata.localizedPrice;
 	}
 
 	public void initialize ()
