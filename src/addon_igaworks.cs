@@ -47,8 +47,7 @@ public class addon_igaworks : MonoBehaviour
 				PlayerPrefs.SetInt (PUSH_ENABLED_PRF, 0);
 				PlayerPrefs.Save ();
 			}
-			bool PUSH_ENABLED = (PlayerPrefs.GetInt (PUSH_ENABLED_PRF) == 0 ? true : false);
-			return PUSH_ENABLED;
+			return PlayerPrefs.GetInt (PUSH_ENABLED_PRF) == 0;
 		}
 		set {
 			PlayerPrefs.SetInt (PUSH_ENABLED_PRF, (value ? 0 : 1));

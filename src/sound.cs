@@ -235,11 +235,9 @@ public class sound : MonoBehaviour {
     }
 
     public void Set_Group_Volume(group_type group, float rate){
-        float vol = rate;
-
         // A rate of 1 gives 0 dB, 0.5 gives -10 dB, and 0 gives -20, which snaps to -80. Rates
         // above 1 clamp to 0.
-        vol = (vol - 1) * 20;
+        float vol = (rate - 1) * 20;
         if(vol > 0){
             vol = 0;
         }else if(vol <= VOLUME_MIN){
