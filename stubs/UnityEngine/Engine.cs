@@ -120,7 +120,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal Task task;
-        public bool isDone => task.IsCompleted;
     }
 
     public class Coroutine
@@ -133,7 +132,7 @@ namespace UnityEngine
 
         internal bool Ready(bool endOfFrame) => endOfFrame ? wait is WaitForEndOfFrame
             : wait is WaitForSeconds ? Engine.time >= until
-            : wait is AsyncOperation op ? op.isDone
+            : wait is AsyncOperation op ? op.task.IsCompleted
             : wait == null && frame < Engine.frame;
 
         internal void Step()
